@@ -54,7 +54,11 @@ namespace Bratador.Common.Resolver
                         rvalue.AddRange(resolver.Resolve(timeout - time));
                         turn.Stop();
                         time = (int) turn.ElapsedMilliseconds;
-                        if (time > timeout) break;
+                        if (time > timeout)
+                        {
+                            if (check) rvalue.Clear();
+                            break;
+                        }
 
                         if (rvalue.Count != 0 && check)
                         {

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
 using System.Threading.Tasks;
 using Bratador.Common.Resolver;
 using Xunit;
@@ -11,6 +12,8 @@ namespace Bratador.Common.Tests
     public class FakeResolver : Resolver.Resolver
     {
         private readonly ResolverRecord[] _records;
+
+        public int Delay;
 
         public FakeResolver() : this("fake", 0, new ResolverRecord("fake"))
         {
@@ -25,6 +28,7 @@ namespace Bratador.Common.Tests
 
         public override ICollection<ResolverRecord> Resolve(int timeout)
         {
+            Thread.Sleep(Delay);
             if (_records.Length == 0)
                 throw new ResolverException(Name + " is down");
             return _records;
@@ -80,6 +84,8 @@ namespace Bratador.Common.Tests
                 var last = new ResolverRecord("127.0.0.1:" + port);
                 Assert.Same(last, Assert.Single(request.Execute(5000, true, last)));
                 Assert.Same(alive, Assert.Single(request.Execute(5000, true, dead)));
+                var slow = new ResolverRequest().AddResolver(new FakeResolver("slow", 0, dead) { Delay = 100 });
+                Assert.Empty(slow.Execute(50, true));
             }
         }
 
